@@ -1,0 +1,9 @@
+namespace ABPMDataConverter
+{
+    internal enum AbpmDMVersionTypes
+    {
+        None,
+        Ver1,
+        Ver2
+    }
+}
