@@ -29,7 +29,7 @@ namespace ABPMDataConverter
 
             pictIcon.Image = Icon.ToBitmap();
             labelTitle.Text = Application.ProductName;
-            labelVersion.Text = "Ver." + splitVer[0] + "." + splitVer[1] + "." + splitVer[3];
+            labelVersion.Text = "Ver." + splitVer[0] + "." + splitVer[1] + "." + splitVer[2];
             // "&" is doubled so the label shows it instead of treating it as a mnemonic prefix.
             labelCompany.Text = Application.CompanyName.Replace("&", "&&");
         }

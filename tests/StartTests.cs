@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -29,7 +28,7 @@ namespace ABPMDataConverter.Tests
 
             DialogAnswerer answerer = Trial.Click("Version", null);
             Assert.Contains("ABPM Data Converter", answerer.Labels);
-            Assert.Contains(answerer.Labels, label => Regex.IsMatch(label, @"^Ver\.\d+\.\d+\.\d+$"));
+            Assert.Contains("Ver.1.2.3", answerer.Labels);
             Assert.Contains("DaldeTix", answerer.Labels);
         }
 
